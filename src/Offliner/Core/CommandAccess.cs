@@ -1,0 +1,10 @@
+namespace Offliner.Core
+{
+    public static class CommandAccess
+    {
+        public static bool Allowed(bool inWorld, bool adminOrHost)
+        {
+            return inWorld && adminOrHost;
+        }
+    }
+}
