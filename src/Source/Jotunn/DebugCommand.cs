@@ -4,7 +4,6 @@ using System.Text;
 using BepInEx;
 using Jotunn.Configs;
 using Jotunn.Entities;
-using Jotunn.Extensions;
 using Jotunn.Managers;
 using Jotunn.Utils;
 using Offliner.Core;
