@@ -25,6 +25,7 @@ namespace Offliner.Tests
         }
 
         public string LoadOutput { get; }
+        public string Output => _output.ToString();
         public Player Player => Player.m_localPlayer;
 
         // Types the line into the console, then plays the frames; returns what was printed meanwhile.

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using HarmonyLib;
 using UnityEngine;
 using Xunit;
@@ -201,6 +202,9 @@ namespace Offliner.Tests
             Assert.Equal(("Visual", "(0.000, 0.400, 0.200)"), (smoke.parent.name, smoke.localPosition.ToString("F3")));
             Assert.Equal(Equipment.m_bodyModel, smoke.GetComponent<ParticleSystem>().shape.skinnedMeshRenderer);
             Assert.All(auras.SelectMany(a => a.GetComponentsInChildren<ParticleSystem>(true)), ps => Assert.True(ps.isPlaying));
+            _game.Run("offlining 60");
+            _game.Run("offlining 75");
+            Assert.Single(Regex.Matches(_game.Output, Regex.Escape("Draugr aura: 3 effect(s): eye_glow on Head, mist on body, body_smoke on body.")));
 
             _game.Player.SetHealth(0f);
             _game.Run("");
@@ -235,6 +239,8 @@ namespace Offliner.Tests
             Assert.Empty(_game.Named("Offliner_Draugr"));
             Assert.True(Equipment.m_bodyModel.enabled);
             Assert.Equal(AnimatorCullingMode.CullUpdateTransforms, animator.cullingMode);
+            _game.Run("offlining 100");
+            Assert.Single(Regex.Matches(_game.Output, Regex.Escape("1 draugr bone(s) had no player match; they follow the hips.")));
         }
 
         [Fact]
