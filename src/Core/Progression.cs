@@ -1,7 +1,7 @@
 namespace Offliner.Core
 {
     // Everything an Offliner looks and sounds like at a given level. Pure data lives here;
-    // anything that touches Unity lives in Source/Effects.
+    // anything that touches Unity lives in Effects.
     public readonly struct Stage
     {
         public Stage(float tint, GroanRate groans, bool eyes, bool mist, bool draugr)
