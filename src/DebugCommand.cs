@@ -7,6 +7,7 @@ using Jotunn.Entities;
 using Jotunn.Managers;
 using Jotunn.Utils;
 using Offliner.Core;
+using Offliner.Effects;
 using UnityEngine;
 
 namespace Offliner
@@ -68,7 +69,7 @@ namespace Offliner
             }
 
             var auras = player.GetComponentsInChildren<Transform>(true)
-                .Where(t => t.name.StartsWith("Offliner_Aura_"))
+                .Where(t => t.name.StartsWith(MistEffect.AuraPrefix))
                 .ToArray();
             report.AppendLine();
             report.AppendLine(auras.Length == 0 ? "AURA: none" : string.Format("AURA: {0} effect(s)", auras.Length));

@@ -18,7 +18,7 @@ namespace Offliner
                 return;
             }
 
-            level = Mathf.Clamp(level, 0f, 100f);
+            level = Mathf.Clamp(level, 0f, XpTuning.MaxLevel);
 
             var skills = Player.m_localPlayer.GetSkills();
             if (OffliningSkill.Find(Player.m_localPlayer) == null)

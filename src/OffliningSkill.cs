@@ -19,7 +19,7 @@ namespace Offliner
                 Identifier = Identifier,
                 Name = "Offlining",
                 Description = "Time spent alone on the server. Nobody knows what it's doing to you.",
-                IncreaseStep = 15f,
+                IncreaseStep = XpTuning.XpPerTick,
                 Icon = LoadIcon(pluginDir),
             };
             Type = SkillManager.Instance.AddSkill(config);

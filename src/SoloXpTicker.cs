@@ -1,3 +1,4 @@
+using Offliner.Core;
 using UnityEngine;
 
 namespace Offliner
@@ -16,8 +17,8 @@ namespace Offliner
             }
 
             _elapsed += Time.deltaTime;
-            if (_elapsed < 60f) return;
-            _elapsed -= 60f;
+            if (_elapsed < XpTuning.TickSeconds) return;
+            _elapsed -= XpTuning.TickSeconds;
 
             player.GetSkills().RaiseSkill(OffliningSkill.Type, 1f);
         }
