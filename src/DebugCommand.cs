@@ -1,12 +1,6 @@
 using System.IO;
 using System.Linq;
 using System.Text;
-using BepInEx;
-using Jotunn.Configs;
-using Jotunn.Entities;
-using Jotunn.Managers;
-using Jotunn.Utils;
-using Offliner.Core;
 using Offliner.Effects;
 using UnityEngine;
 

@@ -2,11 +2,7 @@ using System.IO;
 using BepInEx;
 using BepInEx.Logging;
 using HarmonyLib;
-using Jotunn.Configs;
-using Jotunn.Entities;
 using Jotunn.Utils;
-using Offliner.Core;
-using UnityEngine;
 
 namespace Offliner
 {

@@ -1,4 +1,3 @@
-using Offliner.Core;
 using Offliner.Effects;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Offliner.Core;
 using UnityEngine;
 
 namespace Offliner.Effects

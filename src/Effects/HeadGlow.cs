@@ -1,4 +1,3 @@
-using Offliner.Core;
 using UnityEngine;
 
 namespace Offliner.Effects

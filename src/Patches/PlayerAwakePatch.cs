@@ -1,6 +1,5 @@
 using HarmonyLib;
 using Offliner.Effects;
-using UnityEngine;
 
 namespace Offliner.Patches
 {
