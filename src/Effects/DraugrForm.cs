@@ -49,8 +49,8 @@ namespace Offliner.Effects
             {
                 return;
             }
-            SkinnedMeshRenderer player = equip.m_bodyModel;
-            Transform playerRoot = player.rootBone;
+            SkinnedMeshRenderer playerBody = equip.m_bodyModel;
+            Transform playerRoot = playerBody.rootBone;
 
             // Every transform in the player's hierarchy, by name.
             Dictionary<string, Transform> playerBones = new Dictionary<string, Transform>();
@@ -64,12 +64,12 @@ namespace Offliner.Effects
             HashSet<string> playerNames = new HashSet<string>(playerBones.Keys);
 
             _skin = new GameObject("Offliner_Draugr");
-            _skin.layer = player.gameObject.layer;
+            _skin.layer = playerBody.gameObject.layer;
             // Anchor the clone at the body's own placement.
-            _skin.transform.SetParent(player.transform.parent, false);
-            _skin.transform.localPosition = player.transform.localPosition;
-            _skin.transform.localRotation = player.transform.localRotation;
-            _skin.transform.localScale = player.transform.localScale;
+            _skin.transform.SetParent(playerBody.transform.parent, false);
+            _skin.transform.localPosition = playerBody.transform.localPosition;
+            _skin.transform.localRotation = playerBody.transform.localRotation;
+            _skin.transform.localScale = playerBody.transform.localScale;
 
             int unmatched = 0;
             foreach (SkinnedMeshRenderer prefabRenderer in prefab.GetComponentsInChildren<SkinnedMeshRenderer>(true))
@@ -121,7 +121,7 @@ namespace Offliner.Effects
             return false;
         }
 
-        private static System.Collections.Generic.IEnumerable<string> ChainToRoot(Transform bone)
+        private static IEnumerable<string> ChainToRoot(Transform bone)
         {
             for (Transform t = bone; t != null; t = t.parent)
             {
