@@ -34,11 +34,11 @@ namespace Offliner
             }
 
             var skin = Patches.SkinTintPatch.DraugrSkin;
-            var tint = HeadGlow.Color;
+            var glow = HeadGlow.Color;
             Console.instance.Print(string.Format(
                 System.Globalization.CultureInfo.InvariantCulture,
                 "skin {0:F2} {1:F2} {2:F2} | glow {3:F2} {4:F2} {5:F2} | glowlight {6:F2} {7:F2} {8:F2}",
-                skin.r, skin.g, skin.b, tint.r, tint.g, tint.b,
+                skin.r, skin.g, skin.b, glow.r, glow.g, glow.b,
                 HeadGlow.Range, HeadGlow.Intensity, HeadGlow.UpOffset));
         }
 
